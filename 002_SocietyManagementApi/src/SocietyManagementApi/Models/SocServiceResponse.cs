@@ -1,0 +1,10 @@
+namespace SocietyManagementApi.Models
+{
+    using System.Web;
+
+    public class SocServiceResponse
+    {
+        public bool success;
+        public string message;
+    }
+}

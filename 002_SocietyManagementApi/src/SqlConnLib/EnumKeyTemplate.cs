@@ -1,0 +1,14 @@
+using System.Data.SqlClient;
+using System.Linq.Expressions;
+using System.Security.Cryptography;
+
+namespace SqlConnLib
+{
+    public enum EnumKeyTemplate
+    {
+        enumName,
+        enumEmail,
+        enumContactNo,
+        enumQuery
+    }
+}
