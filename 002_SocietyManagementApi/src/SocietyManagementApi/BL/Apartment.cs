@@ -20,7 +20,7 @@ namespace SocietyManagementApi.BL
         public bool AddApartment(tblApartment enApartment)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -53,7 +53,7 @@ namespace SocietyManagementApi.BL
         public bool UpdateApartment(tblApartment enApartment)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -84,7 +84,7 @@ namespace SocietyManagementApi.BL
         public bool DeleteApartment(tblApartment enApartment)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -117,7 +117,7 @@ namespace SocietyManagementApi.BL
         /// </summary>
         public tblApartment GetData(int iApartmentID)
         {
-            using(SocietyDbEntities db = SocietyDbEntities.Get())
+            using(var db = SocietyDbEntities.Get())
             {
                 var obj = db.tblApartments.Where(p=>p.ApartmentID == iApartmentID).FirstOrDefault();
                 return obj;
@@ -125,7 +125,7 @@ namespace SocietyManagementApi.BL
         }
         public List<viewApartmentList> GetApartmentList()
         {
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 // No filter and no ordering are applied, so the row order is whatever the database
                 // returns for the view.

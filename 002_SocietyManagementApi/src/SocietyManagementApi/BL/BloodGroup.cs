@@ -22,7 +22,7 @@ namespace SocietyManagementApi.BL
         public bool AddBloodGroup(tblBloodGroup enBloodGroup)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -57,7 +57,7 @@ namespace SocietyManagementApi.BL
         public bool UpdateBloodGroup(tblBloodGroup enBloodGroup)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -88,7 +88,7 @@ namespace SocietyManagementApi.BL
         public bool DeleteBloodGroup(tblBloodGroup enBloodGroup)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -122,7 +122,7 @@ namespace SocietyManagementApi.BL
         /// </summary>
         public tblBloodGroup GetData(int iBloodGroupID)
         {
-            using(SocietyDbEntities db = SocietyDbEntities.Get())
+            using(var db = SocietyDbEntities.Get())
             {
                 var obj = db.tblBloodGroups.Where(p=>p.BloodDonorID == iBloodGroupID).FirstOrDefault();
                 return obj;
@@ -130,7 +130,7 @@ namespace SocietyManagementApi.BL
         }
         public List<viewBloodDonorList> GetData(string strBloodGroup)
         {
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 // This is an exact match on BloodGroup. No matching donor gives an empty list, not
                 // null.

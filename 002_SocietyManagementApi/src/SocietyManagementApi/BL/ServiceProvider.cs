@@ -21,7 +21,7 @@ namespace SocietyManagementApi.BL
         public bool AddServiceProvider(tblServiceProvider enServiceProvider)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -55,7 +55,7 @@ namespace SocietyManagementApi.BL
         public bool UpdateServiceProvider(tblServiceProvider enServiceProvider)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -86,7 +86,7 @@ namespace SocietyManagementApi.BL
         public bool DeleteServiceProvider(tblServiceProvider enServiceProvider)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -118,7 +118,7 @@ namespace SocietyManagementApi.BL
         /// </summary>
         public tblServiceProvider GetData(int iServiceProviderID)
         {
-            using(SocietyDbEntities db = SocietyDbEntities.Get())
+            using(var db = SocietyDbEntities.Get())
             {
                 var obj = db.tblServiceProviders.Where(p=>p.ServiceID == iServiceProviderID).FirstOrDefault();
                 return obj;
@@ -130,7 +130,7 @@ namespace SocietyManagementApi.BL
         /// </summary>
         public List<viewServiceProviderList> GetServiceProviderList(int SocietyID, int ServiceTypeID)
         {
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 var obj = db.viewServiceProviderLists.Where(p => p.SocietyID == SocietyID &&
                                                             p.ServiceTypeID == ServiceTypeID);

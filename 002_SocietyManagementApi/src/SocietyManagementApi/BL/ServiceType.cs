@@ -21,7 +21,7 @@ namespace SocietyManagementApi.BL
         public bool AddServiceType(tblServiceType enServiceType)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -56,7 +56,7 @@ namespace SocietyManagementApi.BL
         public bool UpdateServiceType(tblServiceType enServiceType)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -88,7 +88,7 @@ namespace SocietyManagementApi.BL
         public bool DeleteServiceType(tblServiceType enServiceType)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -122,7 +122,7 @@ namespace SocietyManagementApi.BL
         /// </summary>
         public tblServiceType GetData(int iServiceTypeID)
         {
-            using(SocietyDbEntities db = SocietyDbEntities.Get())
+            using(var db = SocietyDbEntities.Get())
             {
                 var obj = db.tblServiceTypes.Where(p=>p.ServiceTypeID == iServiceTypeID).FirstOrDefault();
                 return obj;
@@ -130,7 +130,7 @@ namespace SocietyManagementApi.BL
         }
         public List<tblServiceType> GetServiceTypeList()
         {
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 // Sorted by ServiceTypeDescription so callers get a stable alphabetical list.
                 var obj = (from p in db.tblServiceTypes

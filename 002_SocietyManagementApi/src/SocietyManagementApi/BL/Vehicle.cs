@@ -20,7 +20,7 @@ namespace SocietyManagementApi.BL
         public bool AddVehicle(tblVehicle enVehicle)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -53,7 +53,7 @@ namespace SocietyManagementApi.BL
         public bool UpdateVehicle(tblVehicle enVehicle)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -84,7 +84,7 @@ namespace SocietyManagementApi.BL
         public bool DeleteVehicle(tblVehicle enVehicle)
         {
             ErrorMessage = "";
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 using (DbContextTransaction transaction = db.Database.BeginTransaction())
                 {
@@ -117,7 +117,7 @@ namespace SocietyManagementApi.BL
         /// </summary>
         public tblVehicle GetData(int iVehicleID)
         {
-            using(SocietyDbEntities db = SocietyDbEntities.Get())
+            using(var db = SocietyDbEntities.Get())
             {
                 var obj = db.tblVehicles.Where(p=>p.VehicleID == iVehicleID).FirstOrDefault();
                 return obj;
@@ -128,7 +128,7 @@ namespace SocietyManagementApi.BL
         /// </summary>
         public List<viewVehicleList> GetVehicleList(int ApartmentID)
         {
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 var obj = db.viewVehicleLists.Where(p => p.ApartmentID == ApartmentID);
                 return obj.ToList();
@@ -136,7 +136,7 @@ namespace SocietyManagementApi.BL
         }
         public List<viewVehicleList> GetVehicleList(string strVehicleNumber)
         {
-            using (SocietyDbEntities db = SocietyDbEntities.Get())
+            using (var db = SocietyDbEntities.Get())
             {
                 // This is a substring match, not an exact one. For example, "12" matches both
                 // "MH12AB1234" and "KA05-4120".

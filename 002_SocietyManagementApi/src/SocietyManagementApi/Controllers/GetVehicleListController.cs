@@ -2,6 +2,7 @@ namespace SocietyManagementApi.Controllers
 {
     using SocietyManagement.EN;
     using SocietyManagementApi.BL;
+    using SocietyDbEntities = SocietyManagementApi.BL.SocietyDbEntities;
     using System;
     using System.Collections.Generic;
     using System.Net;

@@ -1,0 +1,1 @@
+<%@ Application Inherits="SocietyManagementApi.WebApiApplication" Language="C#" %>
