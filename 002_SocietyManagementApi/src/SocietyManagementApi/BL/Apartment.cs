@@ -90,7 +90,7 @@ namespace SocietyManagementApi.BL
                 {
                     try
                     {
-                        db.tblApartments.Remove(enApartment);
+                        db.tblApartments.Attach(enApartment);
                         // The row is deleted by the key of the passed apartment.
                         db.Entry(enApartment).State = EntityState.Deleted;
                         db.SaveChanges();

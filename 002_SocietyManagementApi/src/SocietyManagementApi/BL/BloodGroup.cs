@@ -94,7 +94,7 @@ namespace SocietyManagementApi.BL
                 {
                     try
                     {
-                        db.tblBloodGroups.Remove(enBloodGroup);
+                        db.tblBloodGroups.Attach(enBloodGroup);
                         // The entity is marked Deleted explicitly before SaveChanges, so the row
                         // is removed by its key.
                         db.Entry(enBloodGroup).State = EntityState.Deleted;

@@ -72,7 +72,7 @@ namespace SocietyManagementApi.BL
                 {
                     try
                     {
-                        ob.tblDoctorBranches.Remove(enDoctorBranch); 
+                        ob.tblDoctorBranches.Attach(enDoctorBranch); 
                         ob.Entry(enDoctorBranch).State = EntityState.Deleted;
                         ob.SaveChanges();
                         dbTransaction.Commit();

@@ -72,7 +72,7 @@ namespace SocietyManagementApi.BL
                 {
                     try
                     {
-                        ob.tblFlatHolders.Remove(enFlatHolder); 
+                        ob.tblFlatHolders.Attach(enFlatHolder); 
                         ob.Entry(enFlatHolder).State = EntityState.Deleted;
                         ob.SaveChanges();
                         dbTransaction.Commit();

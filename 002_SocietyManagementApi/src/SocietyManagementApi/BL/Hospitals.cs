@@ -72,7 +72,7 @@ namespace SocietyManagementApi.BL
                 {
                     try
                     {
-                        ob.tblHospitals.Remove(enHospitals); 
+                        ob.tblHospitals.Attach(enHospitals); 
                         ob.Entry(enHospitals).State = EntityState.Deleted;
                         ob.SaveChanges();
                         dbTransaction.Commit();

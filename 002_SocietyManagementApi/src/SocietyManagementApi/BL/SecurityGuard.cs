@@ -72,7 +72,7 @@ namespace SocietyManagementApi.BL
                 {
                     try
                     {
-                        ob.tblSecurityGuards.Remove(enSecurityGuard); 
+                        ob.tblSecurityGuards.Attach(enSecurityGuard); 
                         ob.Entry(enSecurityGuard).State = EntityState.Deleted;
                         ob.SaveChanges();
                         dbTransaction.Commit();

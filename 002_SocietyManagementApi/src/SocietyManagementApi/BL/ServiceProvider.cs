@@ -92,7 +92,7 @@ namespace SocietyManagementApi.BL
                 {
                     try
                     {
-                        db.tblServiceProviders.Remove(enServiceProvider);
+                        db.tblServiceProviders.Attach(enServiceProvider);
                         // The delete is by the key of the passed entity.
                         db.Entry(enServiceProvider).State = EntityState.Deleted;
                         db.SaveChanges();

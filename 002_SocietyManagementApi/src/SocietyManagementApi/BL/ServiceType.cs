@@ -94,7 +94,7 @@ namespace SocietyManagementApi.BL
                 {
                     try
                     {
-                        db.tblServiceTypes.Remove(enServiceType);
+                        db.tblServiceTypes.Attach(enServiceType);
                         // Deletion goes by the key of the passed object, and SaveChanges issues
                         // the delete.
                         db.Entry(enServiceType).State = EntityState.Deleted;

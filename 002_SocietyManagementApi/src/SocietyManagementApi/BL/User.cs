@@ -90,7 +90,7 @@ namespace SocietyManagementApi.BL
                 {
                     try
                     {
-                        db.tblUsers.Remove(enUser);
+                        db.tblUsers.Attach(enUser);
                         db.Entry(enUser).State = System.Data.Entity.EntityState.Deleted;
                         db.SaveChanges();
                         tr.Commit();

@@ -90,7 +90,7 @@ namespace SocietyManagementApi.BL
                 {
                     try
                     {
-                        db.tblVehicles.Remove(enVehicle);
+                        db.tblVehicles.Attach(enVehicle);
                         // Deletion is by the passed entity's key.
                         db.Entry(enVehicle).State = EntityState.Deleted;
                         db.SaveChanges();
