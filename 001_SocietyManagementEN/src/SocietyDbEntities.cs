@@ -7,7 +7,7 @@ namespace SocietyManagement.EN
     public partial class SocietyDbEntities : DbContext
     {
         public SocietyDbEntities(string connectionString)
-            : base("name=SocietyDbEntities")
+            : base(connectionString)
         {
         }
 

@@ -22,18 +22,22 @@ namespace SocietyManagementApi
 
     public static class PubVar
     {
+        [ThreadStatic]
         public static SocietyManagement.EN.tblUser curUser;
         public static bool ValidateToken(string strToken)
         {
             return (strToken == "YOUR_API_TOKEN");
         }
+        [ThreadStatic]
         public static string DeviceID = "";
+        [ThreadStatic]
         public static int UserID = 0;
     }
 
     public static class Ext
     {
         public static SocServiceResponse oResp = new SocServiceResponse();
+        private static readonly object objErrorLogLock = new object();
         
         /// <summary>
         /// This function creates device id of 15 characters for encryption and decryption
@@ -113,7 +117,7 @@ namespace SocietyManagementApi
         /// <returns>base64 string</returns>
         public static string ToBase64(this string toEncode)
         {
-            var bytes = Encoding.ASCII.GetBytes(toEncode);
+            var bytes = Encoding.UTF8.GetBytes(toEncode);
             var encoded = Convert.ToBase64String(bytes);
             return encoded;
         }
@@ -126,7 +130,7 @@ namespace SocietyManagementApi
         public static string DecodeFrom64(this string encodedData)
         {
             var encodedDataAsBytes = Convert.FromBase64String(encodedData);
-            var returnValue = Encoding.ASCII.GetString(encodedDataAsBytes);
+            var returnValue = Encoding.UTF8.GetString(encodedDataAsBytes);
             return returnValue;
         }
 
@@ -138,6 +142,7 @@ namespace SocietyManagementApi
         public static void WriteErrorLog(Exception ex)
         {
             var path = HostingEnvironment.MapPath("~/Error.txt");
+            lock (objErrorLogLock)
             using (StreamWriter writer = new StreamWriter(path, true))
             {
                 writer.WriteLine("-----------------------------------------------------------------------------");

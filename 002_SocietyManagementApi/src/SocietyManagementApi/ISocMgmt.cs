@@ -8,7 +8,7 @@ namespace SocietyManagementApi
     public interface ISocMgmt
     {
         [OperationContract]
-        [WebInvoke(Method = "GET", UriTemplate = "/Login?strUserName={strUserName}&strPassword={strPassword}&strDeviceID={strDeviceID}&strToken={strToken}",
+        [WebInvoke(Method = "POST", UriTemplate = "/Login?strDeviceID={strDeviceID}&strToken={strToken}",
                    BodyStyle = WebMessageBodyStyle.WrappedRequest,
                    RequestFormat = WebMessageFormat.Json,
                    ResponseFormat = WebMessageFormat.Json)]

@@ -34,15 +34,15 @@ namespace SocietyManagementApiTests
             return new HttpClient(new HttpServer(config)) { BaseAddress = new Uri("http://localhost/") };
         }
 
-        static HttpRequestMessage Request(string path, string password = "secret", bool auth = true, bool token = true, bool device = true)
+        static HttpRequestMessage Request(string path, string password = "secret", bool auth = true, bool token = true, bool device = true, tblUser user = null, string deviceID = DeviceID)
         {
             var request = new HttpRequestMessage(HttpMethod.Get, path);
             if (auth)
-                request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(User.UserName + ":" + password)));
+                request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes((user ?? User).UserName + ":" + password)));
             if (token)
                 request.Headers.Add("strToken", Token);
             if (device)
-                request.Headers.Add("strDeviceID", DeviceID);
+                request.Headers.Add("strDeviceID", deviceID);
             return request;
         }
 
@@ -74,6 +74,26 @@ namespace SocietyManagementApiTests
             var user = Decrypted<tblUser>("Login");
             Assert.Equal(User.UserID, user.UserID);
             Assert.Equal(User.UserName, user.UserName);
+        }
+
+        [Fact]
+        public void Login_answers_two_users_signing_in_at_once_each_with_their_own_record()
+        {
+            var users = new[] { User, Seed.User() };
+            var wrong = Enumerable.Range(0, 200).AsParallel().WithDegreeOfParallelism(16).Count(i =>
+            {
+                var device = DeviceID + i % 2;
+                var body = JsonConvert.DeserializeObject<string>(Send(Request("Login", user: users[i % 2], deviceID: device)));
+                try
+                {
+                    return JsonConvert.DeserializeObject<tblUser>(clsCryptoHelper.Decrypt(body, Ext.GetNewDeviceID(device))).UserID != users[i % 2].UserID;
+                }
+                catch (Exception)
+                {
+                    return true;
+                }
+            });
+            Assert.Equal(0, wrong);
         }
 
         [Theory]

@@ -80,6 +80,21 @@ namespace SocietyManagementApiTests
         }
 
         [Fact]
+        public void A_context_reaches_the_database_that_its_connection_string_names()
+        {
+            var saved = SocietyDbEntities.strEntitiesConnectionString;
+            SocietyDbEntities.strEntitiesConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["SocMgmtEFConnString"].ConnectionString.Replace("127.0.0.1,1433", "127.0.0.1,1").Replace("Password=society", "Password=society;Connect Timeout=2");
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => new Apartment().GetData(1));
+            }
+            finally
+            {
+                SocietyDbEntities.strEntitiesConnectionString = saved;
+            }
+        }
+
+        [Fact]
         public void A_refused_row_is_rolled_back_and_logged()
         {
             var bl = new SecurityGuard();

@@ -43,6 +43,7 @@ namespace SocietyManagementApiTests
             Assert.Single(sql.GetAllData("tblServiceType", where).Tables[0].Rows.Cast<DataRow>());
             Assert.Single(sql.GetAllData("ServiceTypeID", "tblServiceType", where).Tables[0].Columns.Cast<DataColumn>());
             Assert.Single(sql.GetDataTable("tblServiceType", where).Rows.Cast<DataRow>());
+            Assert.Equal(name, new GenDb().RowToObject<ServiceTypeRow>(sql.GetDataTable("tblServiceType", where).Rows[0]).ServiceTypeDescription);
             Assert.Single(sql.GetDataTable("select * from tblServiceType where " + where).Rows.Cast<DataRow>());
             var row = sql.GetDataTable("ServiceTypeID, ServiceTypeDescription", "tblServiceType", where).Rows[0];
             Assert.Equal(name, new GenDb().RowToObject<ServiceTypeRow>(row).ServiceTypeDescription);
@@ -77,6 +78,32 @@ namespace SocietyManagementApiTests
             Assert.Contains("Could not find stored procedure", sql.strLastError);
             Assert.Null(sql.GetAllDataStoredProcedure("uspMissing", new List<SqlParameter>()));
             Assert.Contains("Could not find stored procedure", sql.strLastError);
+        }
+
+        [Fact]
+        public void GenSql_gives_its_connection_back_when_a_statement_fails()
+        {
+            var sql = new GenSql(System.Configuration.ConfigurationManager.ConnectionStrings["SocMgmtConnString"].ConnectionString + ";Max Pool Size=1;Connect Timeout=2");
+            var table = Seed.Unique("tblMissing");
+            int total;
+
+            Assert.False(sql.ExecuteNonQuery("delete from " + table));
+            Assert.Contains(table, sql.strLastError);
+            Assert.False(sql.ExecuteNonQuery("uspMissing", new SqlParameter[0]));
+            Assert.Contains("Could not find stored procedure", sql.strLastError);
+            Assert.Null(sql.GetAllData("select * from " + table));
+            Assert.Contains(table, sql.strLastError);
+            Assert.Null(sql.GetAllDataStoredProcedure("uspMissing", new List<SqlParameter>()));
+            Assert.Contains("Could not find stored procedure", sql.strLastError);
+            Assert.Null(sql.GetAllDataStoredProcedure("uspMissing", new List<SqlParameter>(), "@TotalCount", out total));
+            Assert.Contains("Could not find stored procedure", sql.strLastError);
+            Assert.Null(sql.GetAllDataStoredProcedure("uspMissing", new SqlParameter[0], out total));
+            Assert.Contains("Could not find stored procedure", sql.strLastError);
+            Assert.Null(sql.GetDataTable("select * from " + table));
+            Assert.Contains(table, sql.strLastError);
+            Assert.Null(sql.ExecuteQuery(new SqlCommand("select * from " + table)));
+            Assert.Contains(table, sql.strLastError);
+            Assert.NotNull(sql.GetDataTable("select * from tblServiceType"));
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace SqlConnLib
             }
             foreach (KeyValuePair<TEnumTemplateKey, string> keyValue in keyPariValue)
             {
-               strString = Regex.Replace(strString, keyValue.Key.ToString(), keyValue.Value);
+               strString = Regex.Replace(strString, keyValue.Key.ToString(), keyValue.Value.Replace("$", "$$"));
             }
 
             return strString;

@@ -31,7 +31,8 @@ namespace SqlConnLib
             for (int i = 0; i < dt.Columns.Count; i++)
             {
                 FieldInfo field= oType.GetField(dt.Columns[i].ColumnName);
-                field.SetValue(obj, dr[i]);
+                if (field != null)
+                    field.SetValue(obj, dr.IsNull(i) ? null : dr[i]);
             }     
         }
     }

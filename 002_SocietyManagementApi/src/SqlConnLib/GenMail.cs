@@ -17,7 +17,7 @@ namespace SqlConnLib
 
                 MailMessage mm = new MailMessage();
 
-                mm.From = new MailAddress("sender@mail.example");
+                mm.From = new MailAddress(strFrom);
 
                 foreach (String strTo in aStrTo)
                 {

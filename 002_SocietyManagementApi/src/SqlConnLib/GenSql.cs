@@ -148,7 +148,7 @@ namespace SqlConnLib
             int iRowsAffected = 0;
             try
             {
-                SqlConnection oConn = GetConnection();
+                using SqlConnection oConn = GetConnection();
                 if (oConn.State != ConnectionState.Open)
                 {
                     oConn.Open();
@@ -181,7 +181,7 @@ namespace SqlConnLib
             int iRowsAffected = 0;
             try
             {
-                SqlConnection oConn = GetConnection();
+                using SqlConnection oConn = GetConnection();
                 if (oConn.State != ConnectionState.Open)
                 {
                     oConn.Open();
@@ -218,7 +218,7 @@ namespace SqlConnLib
             {
                 try
                 {
-                    SqlConnection oConn = GetConnection();
+                    using SqlConnection oConn = GetConnection();
                     if (oConn.State != System.Data.ConnectionState.Open)
                     {
                         oConn.Open();
@@ -245,7 +245,7 @@ namespace SqlConnLib
             {
                 try
                 {
-                    SqlConnection oConn = GetConnection();
+                    using SqlConnection oConn = GetConnection();
                     if (oConn.State != System.Data.ConnectionState.Open)
                     {
                         oConn.Open();
@@ -282,7 +282,7 @@ namespace SqlConnLib
             {
                 try
                 {
-                    SqlConnection oConn = GetConnection();
+                    using SqlConnection oConn = GetConnection();
                     if (oConn.State != System.Data.ConnectionState.Open)
                     {
                         oConn.Open();
@@ -299,7 +299,7 @@ namespace SqlConnLib
 
                         if (strOutParaName.Length>0)
                         {
-                            iTotalRecord =  Convert.ToInt32(oCommand.Parameters["@TotalCount"].Value);
+                            iTotalRecord =  Convert.ToInt32(oCommand.Parameters[strOutParaName].Value);
                         }
 
                     }
@@ -323,7 +323,7 @@ namespace SqlConnLib
             {
                 try
                 {
-                    SqlConnection oConn = GetConnection();
+                    using SqlConnection oConn = GetConnection();
                     if (oConn.State != System.Data.ConnectionState.Open)
                     {
                         oConn.Open();
@@ -351,6 +351,7 @@ namespace SqlConnLib
                 catch (Exception exc)
                 {
                     strLastError = exc.Message;
+                    return null;
                 }
 
                 return oDataSet;
@@ -407,7 +408,7 @@ namespace SqlConnLib
         /// <returns>It also return data if cWhereClause is empty</returns>
         public DataTable GetDataTable(String strTablename, String strWhereClause)
         {
-            return GetAllData(strTablename, strWhereClause).Tables[0];
+            return GetAllData(strTablename, strWhereClause)?.Tables[0];
         }
 
         /// <summary>
@@ -421,7 +422,7 @@ namespace SqlConnLib
             {
                 try
                 {
-                    SqlConnection oConn = GetConnection();
+                    using SqlConnection oConn = GetConnection();
                     if (oConn.State != System.Data.ConnectionState.Open)
                     {
                         oConn.Open();
@@ -434,6 +435,7 @@ namespace SqlConnLib
                 catch (Exception exc)
                 {
                     Console.WriteLine("Error : " + exc.Message);
+                    strLastError = exc.Message;
                     return null;
                 }
                 return dtbl;
@@ -448,7 +450,7 @@ namespace SqlConnLib
 
             try
             {
-                SqlConnection oConn = GetConnection();
+                using SqlConnection oConn = GetConnection();
                 if (oConn.State != System.Data.ConnectionState.Open)
                 {
                     oConn.Open();
@@ -490,7 +492,7 @@ namespace SqlConnLib
             {
                 strSql = String.Format("select " + strColumnName + " from {0} where {1} ", strTablename, strWhereClause);
             }
-            return GetAllData(strSql).Tables[0];
+            return GetAllData(strSql)?.Tables[0];
         }
 
         #endregion
