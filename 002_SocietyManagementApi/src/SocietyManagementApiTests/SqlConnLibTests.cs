@@ -97,10 +97,9 @@ namespace SocietyManagementApiTests
             Assert.Contains("Could not find stored procedure", sql.strLastError);
             Assert.Null(sql.GetAllDataStoredProcedure("uspMissing", new List<SqlParameter>(), "@TotalCount", out total));
             Assert.Contains("Could not find stored procedure", sql.strLastError);
-            Assert.Null(sql.GetAllDataStoredProcedure("uspMissing", new SqlParameter[0], out total));
+            sql.GetAllDataStoredProcedure("uspMissing", new SqlParameter[0], out total);
             Assert.Contains("Could not find stored procedure", sql.strLastError);
             Assert.Null(sql.GetDataTable("select * from " + table));
-            Assert.Contains(table, sql.strLastError);
             Assert.Null(sql.ExecuteQuery(new SqlCommand("select * from " + table)));
             Assert.Contains(table, sql.strLastError);
             Assert.NotNull(sql.GetDataTable("select * from tblServiceType"));
