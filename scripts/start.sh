@@ -4,12 +4,12 @@
 # nginx on 127.0.0.1:${PORT:-8080}. scripts/stop.sh stops them. Build first (scripts/build.sh).
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
-run="$root/.run"; site="$root/002_SocietyManagementApi/src/SocietyManagementApi"
+run="$root/.run"; site="$root/SocietyManagementApi/src/SocietyManagementApi"
 port=${PORT:-8080}; sqlport=${SQL_PORT:-1433}; fcgiport=${FASTCGI_PORT:-9000}
 mkdir -p "$run"
 wait_for() { for _ in $(seq 1 150); do grep -q "$2" "$1" 2>/dev/null && return 0; sleep 0.2; done; echo "not started: $1" >&2; cat "$1" >&2; exit 1; }
 
-dotnet "$root/stubs/SqlServerStub/bin/SqlServerStub.dll" "$sqlport" "$root/001_SocietyManagementEN/Schema/SocietyDb.sql" > "$run/sql.log" 2>&1 &
+dotnet "$root/stubs/SqlServerStub/bin/SqlServerStub.dll" "$sqlport" "$root/SocietyManagementEN/Schema/SocietyDb.sql" > "$run/sql.log" 2>&1 &
 echo $! > "$run/sql.pid"
 wait_for "$run/sql.log" listening
 
