@@ -52,10 +52,10 @@ namespace SocietyManagementApi
         }
 
         [EditorBrowsable(EditorBrowsableState.Always)]
-        public static string ToJSON(this object InputString)
+        public static string ToJSON(this object obj)
         {
             var jss = new JavaScriptSerializer();
-            var json = jss.Serialize(InputString);
+            var json = jss.Serialize(obj);
             return json;
         }
 

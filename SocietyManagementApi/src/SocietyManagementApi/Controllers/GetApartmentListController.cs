@@ -28,18 +28,15 @@ namespace SocietyManagementApi.Controllers
                     return Ext.CreateResponse(HttpStatusCode.Unauthorized, SocietyManagementApi.BL.SocietyDbEntities.ToJson("Error: Invalid User Detail"), "text/plain");
 
                 Apartment _Apartment = new Apartment();
-                var contactedMember = _Apartment.GetApartmentList();
-                if (contactedMember == null)
+                var lstApartment = _Apartment.GetApartmentList();
+                if (lstApartment == null)
                     return Ext.CreateResponse(HttpStatusCode.BadRequest, SocietyManagementApi.BL.SocietyDbEntities.ToJson("Error: Invalid Apartment Object"), "text/plain");
 
-                return Ext.CreateResponse(HttpStatusCode.OK, clsCryptoHelper.Encrypt(SocietyManagementApi.BL.SocietyDbEntities.ToJson(contactedMember), Ext.GetNewDeviceID(strDeviceID)), "text/plain");
+                return Ext.CreateResponse(HttpStatusCode.OK, clsCryptoHelper.Encrypt(SocietyManagementApi.BL.SocietyDbEntities.ToJson(lstApartment), Ext.GetNewDeviceID(strDeviceID)), "text/plain");
             }
             catch (Exception ex)
             {
                 Ext.WriteErrorLog(ex);
-            }
-            finally
-            {
             }
             return Ext.CreateResponse(HttpStatusCode.BadRequest, "Error: Unknown", "text/plain");
         }

@@ -52,8 +52,8 @@ namespace SocietyManagementApi.Controllers
 
                 
 
-                BL.BloodGroup objMessage =  new BL.BloodGroup();
-                List<viewBloodDonorList> data = objMessage.GetData(strBloodGroup.DecodeFrom64());
+                BL.BloodGroup objBloodGroup =  new BL.BloodGroup();
+                List<viewBloodDonorList> data = objBloodGroup.GetData(strBloodGroup.DecodeFrom64());
                 if (data == null)
                 {
                     return Ext.CreateResponse(HttpStatusCode.BadRequest, SocietyDbEntities.ToJson("Error: Invalid Service Provider Object"), "text/plain");

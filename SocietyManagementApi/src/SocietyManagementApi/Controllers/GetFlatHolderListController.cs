@@ -38,9 +38,6 @@ namespace SocietyManagementApi.Controllers
             {
                 Ext.WriteErrorLog(ex);
             }
-            finally
-            {
-            }
             return Ext.CreateResponse(HttpStatusCode.BadRequest, "Error: Unknown", "text/plain");
         }
     }

@@ -52,13 +52,13 @@ namespace SocietyManagementApi.Controllers
 
 
                 BL.Hospitals objHospitals = new BL.Hospitals();
-                List<viewHospitalList> lstServiceProvider = objHospitals.GetHospitalsList(1, intDoctorBranchID);
-                if (lstServiceProvider == null)
+                List<viewHospitalList> lstHospital = objHospitals.GetHospitalsList(1, intDoctorBranchID);
+                if (lstHospital == null)
                 {
                     return Ext.CreateResponse(HttpStatusCode.BadRequest, SocietyDbEntities.ToJson("Error: Invalid Hospital List Object"), "text/plain");
                 }
 
-                return Ext.CreateResponse(HttpStatusCode.OK, clsCryptoHelper.Encrypt(lstServiceProvider.ToJson(),Ext.GetNewDeviceID(strDeviceID)), "text/plain");
+                return Ext.CreateResponse(HttpStatusCode.OK, clsCryptoHelper.Encrypt(lstHospital.ToJson(),Ext.GetNewDeviceID(strDeviceID)), "text/plain");
                 
 
             }

@@ -51,8 +51,8 @@ namespace SocietyManagementApi.Controllers
                 }
 
 
-                BL.SecurityGuard objObj = new BL.SecurityGuard();
-                List<viewSecurityGuardList> data = objObj.GetSecurityGuardList();
+                BL.SecurityGuard objSecurityGuard = new BL.SecurityGuard();
+                List<viewSecurityGuardList> data = objSecurityGuard.GetSecurityGuardList();
                 if (data == null)
                 {
                     return Ext.CreateResponse(HttpStatusCode.BadRequest, SocietyDbEntities.ToJson("Error: Invalid Apartment Object"), "text/plain");
