@@ -4,7 +4,6 @@ namespace SocietyManagementApi.BL
 {
     public class ErrorLog
     {
-        private static string CrLf = "\r\n";
         public static string LastErrorMessage = "";
         public void TAddErrorLog(tblErrorLog objErrorLog)
         {
@@ -17,7 +16,7 @@ namespace SocietyManagementApi.BL
                     db.SaveChanges();
                     return;
                 }
-                catch (Exception EX)
+                catch (Exception)
                 {
                     return;
                 }
@@ -78,7 +77,7 @@ namespace SocietyManagementApi.BL
                     db.SaveChanges();
                     return;
                 }
-                catch (Exception ex2)
+                catch (Exception)
                 {
                     return;
                 }

@@ -28,8 +28,8 @@ namespace SocietyManagementApi.BL
                     {
                         dbTransaction.Rollback();
                         string argument = SocietyDbEntities.ToJson(enSecurityGuard);
-                        string className = GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
-                        ErrorLog.AddErrorLog(className, ex, argument);
+                        string functionName = GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
+                        ErrorLog.AddErrorLog(functionName, ex, argument);
                         ErrorMessage = ex.Message;
                     }
                 }
@@ -55,8 +55,8 @@ namespace SocietyManagementApi.BL
                     {
                         dbTransaction.Rollback();
                         string argument = SocietyDbEntities.ToJson(enSecurityGuard);
-                        string className = GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
-                        ErrorLog.AddErrorLog(className, ex, argument);
+                        string functionName = GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
+                        ErrorLog.AddErrorLog(functionName, ex, argument);
                         ErrorMessage = ex.Message;
                     }
                 }
@@ -82,8 +82,8 @@ namespace SocietyManagementApi.BL
                     {
                         dbTransaction.Rollback();
                         string argument = SocietyDbEntities.ToJson(enSecurityGuard);
-                        string className = GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
-                        ErrorLog.AddErrorLog(className, ex, argument);
+                        string functionName = GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
+                        ErrorLog.AddErrorLog(functionName, ex, argument);
                         ErrorMessage = ex.Message;
                     }
                 }

@@ -38,13 +38,11 @@ namespace SocietyManagementApi.BL
         {
             if (!string.IsNullOrEmpty(strConnectionString))
             {
-                GenSql genSql = new GenSql(strConnectionString);
-                return genSql;
+                return new GenSql(strConnectionString);
             }
             else
             {
-                GenSql genSql = new GenSql();
-                return genSql;
+                return new GenSql();
             }
         }
 
@@ -73,11 +71,11 @@ namespace SocietyManagementApi.BL
             return "";
         }
 
-        public static T TryParseJson<T>(this string strJonText) where T : new()
+        public static T TryParseJson<T>(this string strJsonText) where T : new()
         {
             try
             {
-                return JsonConvert.DeserializeObject<T>(strJonText);
+                return JsonConvert.DeserializeObject<T>(strJsonText);
             }
             catch { }
             return default(T);
