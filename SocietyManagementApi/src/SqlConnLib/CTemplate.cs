@@ -13,16 +13,16 @@ namespace SqlConnLib
         /// </summary>
         ///<typeparam name="TEnumTemplateKey"> a template may support multiple keys </typeparam>
         ///<param name="strPath"> full path for the template file </param>
-        ///<param name="keyPariValue"> list of KeyValue </param>
+        ///<param name="keyPairValue"> list of KeyValue </param>
         /// <returns></returns>
-        public static string SetKeyPariValue<TEnumTemplateKey>(String strPath, List<KeyValuePair<TEnumTemplateKey, string>> keyPariValue)
+        public static string SetKeyPariValue<TEnumTemplateKey>(String strPath, List<KeyValuePair<TEnumTemplateKey, string>> keyPairValue)
         {
             String strString = string.Empty;
             using (StreamReader sr = new StreamReader(strPath))
             {
                 strString = sr.ReadToEnd();
             }
-            foreach (KeyValuePair<TEnumTemplateKey, string> keyValue in keyPariValue)
+            foreach (KeyValuePair<TEnumTemplateKey, string> keyValue in keyPairValue)
             {
                strString = Regex.Replace(strString, keyValue.Key.ToString(), keyValue.Value.Replace("$", "$$"));
             }

@@ -9,11 +9,11 @@ namespace SqlConnLib
         public static bool TSendMail(String strFrom, String[] aStrTo
                                    , String[] aStrCc , String[] aStrBcc
                                    , String strSubject, String strBody,bool TIsHtml
-                                   ,out String strErromMessage)
+                                   ,out String strErrorMessage)
         {
             try 
 	        {	        
-                strErromMessage = string.Empty;
+                strErrorMessage = string.Empty;
 
                 MailMessage mm = new MailMessage();
 
@@ -24,14 +24,14 @@ namespace SqlConnLib
                     mm.To.Add(strTo);
                 }
 
-                foreach (String strTo in aStrCc)
+                foreach (String strCc in aStrCc)
                 {
-                    mm.CC.Add(strTo);
+                    mm.CC.Add(strCc);
                 }
 
-                foreach (String strTo in aStrBcc)
+                foreach (String strBcc in aStrBcc)
                 {
-                    mm.Bcc.Add(strTo);
+                    mm.Bcc.Add(strBcc);
                 }
 
                 mm.Body = strBody;
@@ -54,7 +54,7 @@ namespace SqlConnLib
 	        }
 	        catch (Exception oException)
 	        {
-                strErromMessage = oException.Message;
+                strErrorMessage = oException.Message;
                 return false;
 	        }
 
@@ -62,26 +62,26 @@ namespace SqlConnLib
             return true;
         }
 
-        public static bool TSendMail(String aStrTo
-                                   , String aStrCc, String aStrBcc
+        public static bool TSendMail(String strTo
+                                   , String strCc, String strBcc
                                    , String strSubject, String strBody,bool TIsHtml
-                                   ,out String strErromMessage)
+                                   ,out String strErrorMessage)
         {
             try
             {
-                strErromMessage = string.Empty;
+                strErrorMessage = string.Empty;
 
                 MailMessage mm = new MailMessage();
 
                 mm.From = new MailAddress("sender@mail.example");
-                mm.To.Add(aStrTo);
-                if (!string.IsNullOrEmpty(aStrCc))
+                mm.To.Add(strTo);
+                if (!string.IsNullOrEmpty(strCc))
                 {
-                    mm.CC.Add(aStrCc);
+                    mm.CC.Add(strCc);
                 }
-                if (!string.IsNullOrEmpty(aStrBcc))
+                if (!string.IsNullOrEmpty(strBcc))
                 {
-                    mm.Bcc.Add(aStrBcc);
+                    mm.Bcc.Add(strBcc);
                 }
                 mm.Body = strBody;
                 mm.IsBodyHtml = TIsHtml;
@@ -100,7 +100,7 @@ namespace SqlConnLib
             }
             catch (Exception oException)
             {
-                strErromMessage = oException.Message;
+                strErrorMessage = oException.Message;
                 return false;
             }
             return true;

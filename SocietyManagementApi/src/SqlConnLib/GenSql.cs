@@ -114,12 +114,12 @@ namespace SqlConnLib
         /// <summary>
         /// Executes a scalar statement or stored proc with passed parameter
         /// </summary>
-        public object ExecuteScaler(string strQuerOrSpNm)
+        public object ExecuteScaler(string strQueryOrSpName)
         {
-            return ExecuteScaler(strQuerOrSpNm, CommandType.Text);
+            return ExecuteScaler(strQueryOrSpName, CommandType.Text);
         }
 
-        private object ExecuteScaler(string strQuerOrSpNm, CommandType commandType)
+        private object ExecuteScaler(string strQueryOrSpName, CommandType commandType)
         {
             using (SqlConnection oConn = GetConnection())
             {
@@ -128,11 +128,10 @@ namespace SqlConnLib
                     oConn.Open();
                 
                 }
-                using (SqlCommand oSqlCommand = new SqlCommand(strQuerOrSpNm, oConn))
+                using (SqlCommand oSqlCommand = new SqlCommand(strQueryOrSpName, oConn))
                 {
                     oSqlCommand.CommandType = commandType;
-                    object oReturnObj = oSqlCommand.ExecuteScalar();
-                    return oReturnObj;
+                    return oSqlCommand.ExecuteScalar();
                 }
             }
             
@@ -145,7 +144,6 @@ namespace SqlConnLib
         public Boolean ExecuteNonQuery(String strQuery)
         {
             strLastError = "";
-            int iRowsAffected = 0;
             try
             {
                 using SqlConnection oConn = GetConnection();
@@ -155,7 +153,7 @@ namespace SqlConnLib
                 }
                 using (SqlCommand oSqlCommand = new SqlCommand(strQuery, oConn))
                 {
-                    iRowsAffected = oSqlCommand.ExecuteNonQuery();
+                    oSqlCommand.ExecuteNonQuery();
                     oConn.Close();
                 }
                 return true;
@@ -178,7 +176,6 @@ namespace SqlConnLib
         public Boolean ExecuteNonQuery(String strProcedureName, SqlParameter[] para)
         {
             strLastError = "";
-            int iRowsAffected = 0;
             try
             {
                 using SqlConnection oConn = GetConnection();
@@ -194,7 +191,7 @@ namespace SqlConnLib
                         oSqlCommand.Parameters.AddRange(para);
                     }
 
-                    iRowsAffected = oSqlCommand.ExecuteNonQuery();
+                    oSqlCommand.ExecuteNonQuery();
                     oConn.Close();
                 }
                 return true;
@@ -466,8 +463,6 @@ namespace SqlConnLib
             catch (Exception exc)
             {
                 strLastError = exc.ToString();
-
-                String strMethodName = GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
             }
 
             return null;
@@ -482,7 +477,6 @@ namespace SqlConnLib
         /// <returns></returns>
         public DataTable GetDataTable(String strColumnName, String strTablename, String strWhereClause)
         {
-            DataSet oDataSet = new DataSet();
             String strSql = String.Empty;
             if (string.IsNullOrEmpty(strWhereClause))
             {
